@@ -84,7 +84,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
