@@ -17,7 +17,7 @@ public class StampHandler : MonoBehaviour
         {
             if (Physics.Raycast(transform.position, Vector3.down, out RaycastHit hit, 1f))
             {
-                Vector3 hitRotation = Quaternion.LookRotation(-hit.point.normalized).eulerAngles - rotationOffset;
+                Vector3 hitRotation = Quaternion.LookRotation(-hit.normal).eulerAngles - rotationOffset;
                 hitRotation.y += transform.eulerAngles.y;
                 // Lifted 0.005 above the hit point so the stamp is not flush with the surface; its
                 // yaw follows this object.
