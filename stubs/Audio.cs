@@ -30,9 +30,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         readonly Dictionary<AudioSourceCurveType, AnimationCurve> curves = new Dictionary<AudioSourceCurveType, AnimationCurve>();
+        float level = 1;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
+        // Held in 0..1, as the engine does.
+        public float volume { get => level; set => level = Mathf.Clamp(value, 0, 1); }
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
         public float spatialBlend { get; set; }
@@ -42,6 +44,9 @@ namespace UnityEngine
         public float time { get; set; }
 
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => curves[type] = curve;
+
+        // Read.
+        public AnimationCurve GetCustomCurve(AudioSourceCurveType type) => curves.TryGetValue(type, out AnimationCurve curve) ? curve : null;
 
         public void Play()
         {
