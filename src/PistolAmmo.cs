@@ -92,8 +92,8 @@ public class PistolAmmo : IAmmo
         impacteffect.transform.position = col.GetContact(0).point;
         // The effect sits at the first contact point and faces along the surface normal.
         impacteffect.transform.rotation = Quaternion.LookRotation(col.GetContact(0).normal);
-        // The effect goes back to the pool after a fixed 2 seconds, whatever its length.
-        yield return new WaitForSeconds(2);
+        // The effect goes back to the pool after the ammo's ImpactEffectDuration.
+        yield return new WaitForSeconds(AmmoInfo.ImpactEffectDuration);
 
         //Return Impact VFX
         ObjectPooler.Instance.ReturnPoolObject(AmmoInfo.ImpactEffectKey, impacteffect);
