@@ -49,7 +49,7 @@ public class PauseMenu : MonoBehaviour
 
     public void Quit()
     {
-        Debug.LogError("app quit not implemented!");
+        Application.Quit();
     }
 
     public void ResetAllPanels()

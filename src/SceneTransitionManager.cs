@@ -25,8 +25,9 @@ public class SceneTransitionManager : MonoBehaviour
         }
         else
         {
-            // This destroys the existing Instance, and this object carries on.
+            // The existing Instance is destroyed and this one takes its place.
             Destroy(Instance);
+            Instance = this;
         }
     }
 

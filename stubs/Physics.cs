@@ -1,5 +1,6 @@
-// Stand-in for Unity's physics (UnityEngine): axis-aligned box colliders for ray and sphere
-// queries, and rigidbodies that move by their velocity. Contacts are sent by the host.
+// Stand-in for Unity's physics (UnityEngine): box colliders for ray queries (turned as their
+// transform) and sphere queries (axis-aligned), and rigidbodies that move by their velocity.
+// Contacts are sent by the host.
 using System;
 using System.Linq;
 using StandIn;
@@ -11,7 +12,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
     }
 
-    // An axis-aligned box at its transform's position, sized by its lossyScale.
+    // A box at its transform's position, sized by its lossyScale; only rays see its rotation.
     public class BoxCollider : Collider
     {
         internal Vector3 Min => transform.position - Half;
@@ -47,12 +48,14 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         Vector3 force;
+        Vector3? moveTo;
 
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
 
-        public void MovePosition(Vector3 position) => transform.position = position;
+        // Takes effect at the next step, as the physics engine moves the body.
+        public void MovePosition(Vector3 position) => moveTo = position;
 
         public void MoveRotation(Quaternion rotation) => transform.rotation = rotation;
 
@@ -61,6 +64,9 @@ namespace UnityEngine
 
         internal void Move(float dt)
         {
+            if (moveTo.HasValue)
+                transform.position = moveTo.Value;
+            moveTo = null;
             velocity += force * dt;
             force = Vector3.zero;
             Vector3 step = velocity * dt;
@@ -129,10 +135,14 @@ namespace UnityEngine
             bool hit = false;
             foreach (BoxCollider box in Boxes(layerMask))
             {
-                if (Enter(origin, d, box.Min, box.Max, out float t, out Vector3 normal) && t <= maxDistance && (!hit || t < hitInfo.distance))
+                // The ray is taken into the box's own frame, so a turned box (a slope) is hit as it
+                // stands.
+                Quaternion turn = box.transform.rotation, back = Quaternion.Inverse(turn);
+                Vector3 c = box.transform.position;
+                if (Enter(back * (origin - c), back * d, box.Min - c, box.Max - c, out float t, out Vector3 normal) && t <= maxDistance && (!hit || t < hitInfo.distance))
                 {
                     hit = true;
-                    hitInfo = new RaycastHit { point = origin + d * t, normal = normal, distance = t, collider = box };
+                    hitInfo = new RaycastHit { point = origin + d * t, normal = turn * normal, distance = t, collider = box };
                 }
             }
             return hit;
