@@ -16,8 +16,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector2Int : IEquatable<Vector2Int>
@@ -38,7 +36,6 @@ namespace UnityEngine
         public bool Equals(Vector2Int other) => this == other;
         public override bool Equals(object obj) => obj is Vector2Int v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3
@@ -253,8 +250,6 @@ namespace UnityEngine
             float s2 = (float)Math.Sqrt(1 + f.z - r.x - u.y) * 2;
             return new Quaternion((f.x + r.z) / s2, (f.y + u.z) / s2, s2 / 4, (r.y - u.x) / s2);
         }
-
-        public override string ToString() => eulerAngles.ToString();
     }
 
     public struct Matrix4x4

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool isTrigger { get; set; }
     }
 
     // A box at its transform's position, sized by its lossyScale; only rays see its rotation.

@@ -94,8 +94,6 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[0];
 
-        public int positionCount => positions.Length;
-
         public void SetPositions(Vector3[] positions) => this.positions = (Vector3[])positions.Clone();
 
         public Vector3 GetPosition(int index) => positions[index];
