@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Oculus.Interaction.HandGrab;
 using TMPro;
@@ -56,6 +57,7 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
 
     [SerializeField] private GameObject bulletPrefab;
     private GameObject _line;
+    private Queue<GameObject> _lines = new Queue<GameObject>();
     [SerializeField] private Transform firePoint;
 
     [SerializeField] private TextMeshProUGUI ammoCount;
@@ -65,12 +67,14 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
     [SerializeField] private bool reloadByCharge;
     [SerializeField] private float totalChargeTime;
     /// <summary>
-    /// Counts down in Update. Shoot and the end of a recharge reset it to 2, so the inspector value
-    /// only sets the first wait.
+    /// Seconds without a shot before charge reloading starts. A copy counts down in Update; Shoot
+    /// and the end of a recharge put it back to this value.
     /// </summary>
     [SerializeField] private float delayBetweenLastShotAndReload;
     [SerializeField] private float delayWhenEmpty;
     [SerializeField] private bool shootWhileReloading;
+
+    private float delay;
 
     private bool isReloading;
 
@@ -92,6 +96,7 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
         //Set current ammo
         currentAmmo = maxAmmo;
         ammoCount.text = currentAmmo.ToString();
+        delay = delayBetweenLastShotAndReload;
     }
 
     private void Update()
@@ -101,11 +106,11 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
         {
             // The countdown runs only while idle, not reloading, below max ammo, with charge
             // reload on.
-            delayBetweenLastShotAndReload -= Time.deltaTime;
+            delay -= Time.deltaTime;
         }
 
         //Start recharge after delay reached
-        if (delayBetweenLastShotAndReload <= 0 && !reloadDelayReached)
+        if (delay <= 0 && !reloadDelayReached && reloadByCharge)
         {
             // Latch so ReloadCharge starts once per countdown. It is cleared when the recharge
             // finishes or a shot interrupts it.
@@ -220,7 +225,7 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
     private void Shoot()
     {
         //Reset delay timer
-        delayBetweenLastShotAndReload = 2;
+        delay = delayBetweenLastShotAndReload;
 
         print("Angle: " + Vector3.Angle(transform.eulerAngles, Vector3.up).ToString());
 
@@ -276,12 +281,14 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
                 : firePoint.position + firePoint.forward * _maxDistance});
 
         //Disable line after 0.5 seconds
+        _lines.Enqueue(_line);
         Invoke("DisableBulletLine", 0.5f);
     }
 
     private void DisableBulletLine()
     {
-        ObjectPooler.Instance.ReturnPoolObject("BulletLine", _line);
+        // Each Invoke returns the oldest shot's line.
+        ObjectPooler.Instance.ReturnPoolObject("BulletLine", _lines.Dequeue());
     }
 
     public void Reload()
@@ -316,7 +323,7 @@ public class GunShot : MonoBehaviour, IHandGrabUseDelegate
         }
 
         isReloading = false;
-        delayBetweenLastShotAndReload = 2;
+        delay = delayBetweenLastShotAndReload;
         reloadDelayReached = false;
     }
 }

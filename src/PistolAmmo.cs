@@ -73,7 +73,8 @@ public class PistolAmmo : IAmmo
         //Check if it hit an item with that layer
         if ((CollideWith.value & (1 << layer)) > 0)
         {
-            StartCoroutine(PlayImpactEffect(collision));
+            // Runs on the pooler, so the bullet's return does not stop it.
+            ObjectPooler.Instance.StartCoroutine(PlayImpactEffect(collision));
 
             //Stop bullet and wait for the trailrenderer to leave
             if (trail != null)

@@ -71,7 +71,7 @@ public class PistolGun : IGun
         }
 
         //Start recharge after delay reached
-        if (delay <= 0 && !reloadDelayReached)
+        if (delay <= 0 && !reloadDelayReached && GunStats.ChargeReload)
         {
             reloadDelayReached = true;
             StartCoroutine("ReloadCharge");

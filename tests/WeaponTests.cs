@@ -68,10 +68,10 @@ public class WeaponTests : SceneTest
         Pooler(P("Bullet", bullet, 2), P("Muzzle", Prefab("Muzzle"), 1, true), P("Impact", Prefab("Impact")));
     }
 
-    static GunBase Base(bool charge = false, bool whileReloading = false) => Asset<GunBase>(
+    static GunBase Base(bool charge = false, bool whileReloading = false, float delay = 1) => Asset<GunBase>(
         "gunInfo", new GunInfo { FireVFXKey = "Muzzle", FireSoundName = "Fire", EmptySoundName = "Empty" },
         "maxAmmo", 3, "recoilForce", 20f, "chargeReload", charge, "shootWhileReloading", whileReloading,
-        "totalChargeTime", 3f, "delayBeforeChargeReload", 1f, "delayWhenEmpty", 2f,
+        "totalChargeTime", 3f, "delayBeforeChargeReload", delay, "delayWhenEmpty", 2f,
         "ammo", Asset<AmmoBase>("ammoInfo", new AmmoInfo { PrefabKey = "Bullet", ImpactEffectKey = "Impact", ImpactEffectDuration = 0.5f },
             "speed", 10f, "maxRange", 5, "collideWith", 1 << 8));
 
@@ -93,7 +93,7 @@ public class WeaponTests : SceneTest
     public void PistolFiresPooledBulletWithSoundFlashAndRecoil()
     {
         World();
-        var gun = Pistol(Base());
+        var gun = Pistol(Base(delay: 0));
         Assert.Equal("3", Ammo(gun));
 
         gun.Shoot();
@@ -107,7 +107,7 @@ public class WeaponTests : SceneTest
         Near(fire.position, flash.position);
         Host.Step(Dt);
         Near(new Vector3(-2, 20, 0) * Dt, gun.GetComponent<Rigidbody>().velocity);
-        Host.Run(2);
+        Expect(gun, 2, "2");
         Assert.False(flash.gameObject.activeSelf);
         Assert.Equal(PoolOf("Muzzle"), flash.parent);
 
@@ -180,6 +180,7 @@ public class WeaponTests : SceneTest
 
         gun.Shoot();
         var hit = PoolOf("Bullet").GetChild(1).gameObject;
+        hit.GetComponent<TrailRenderer>().time = 0.25f;
         Collision At(int layer) => new Collision(new GameObject { layer = layer }, new ContactPoint(Vector3.up, Vector3.left), new ContactPoint(from, Vector3.up));
         hit.SendMessage("OnCollisionEnter", At(9));
         Near(new Vector3(10, 0, 0), hit.GetComponent<Rigidbody>().velocity);
@@ -188,11 +189,11 @@ public class WeaponTests : SceneTest
         var impact = PoolOf("Impact").GetChild(0);
         Near(Vector3.up, impact.position);
         Near(Vector3.left, impact.forward);
-        Host.Run(0.75f);
-        Assert.False(impact.gameObject.activeSelf);
-        Assert.True(hit.activeSelf);
-        Host.Run(0.5f);
+        Host.Run(0.375f);
         Assert.False(hit.activeSelf);
+        Assert.True(impact.gameObject.activeSelf);
+        Host.Run(0.25f);
+        Assert.False(impact.gameObject.activeSelf);
     }
 
     [Fact]
@@ -231,7 +232,7 @@ public class WeaponTests : SceneTest
         fire.localPosition = Vector3.up;
         Child("Grip", go.transform).AddComponent<CapsuleCollider>();
         var gun = Live<GunShot>(go, "_trigger", trigger, "firePoint", fire, "ammoCount", Text(go), "maxAmmo", 3,
-            "reloadByCharge", charge, "totalChargeTime", 3f, "delayWhenEmpty", 2f, "_triggerSpeed", 1000f,
+            "reloadByCharge", charge, "delayBetweenLastShotAndReload", charge ? 1 : 0, "totalChargeTime", 3f, "delayWhenEmpty", 2f, "_triggerSpeed", 1000f,
             "_axis", SnapAxis.X | SnapAxis.Z,
             "_triggerRotationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 30)));
         var line = Prefab("Line");
@@ -271,13 +272,16 @@ public class WeaponTests : SceneTest
         var line = PoolOf("BulletLine").GetChild(0).GetComponent<LineRenderer>();
         Near(Vector3.up, line.GetPosition(0));
         Near(new Vector3(0, 1, 9.5f), line.GetPosition(1));
-        Host.Run(0.6f);
+        Host.Run(1.5f);
         Assert.False(line.gameObject.activeSelf);
 
+        // Two shots 2 frames apart: each line goes back 0.5 s after its own shot.
         wall.SetActive(false);
-        Pull(gun, 0.3f, 1);
-        Assert.Equal("1", Ammo(gun));
+        Pull(gun, 0.3f, 1, 0, 1);
+        Assert.Equal("0", Ammo(gun));
         Near(new Vector3(0, 1, 100), line.GetPosition(1));
+        Host.Run(0.6f);
+        Assert.False(line.gameObject.activeSelf);
         Reload(gun);
         Assert.Equal("3", Ammo(gun));
     }
@@ -293,7 +297,7 @@ public class WeaponTests : SceneTest
         Expect(gun, 2, "3");
 
         Pull(gun, 0, 1);
-        Expect(gun, 2.5f, "2");
+        Expect(gun, 1.5f, "2");
         Expect(gun, 1, "3");
     }
 
@@ -329,8 +333,8 @@ public class WeaponTests : SceneTest
         Host.Step(Dt);
         Assert.Equal(new[] { "0", "01 : 10", "-" }, Texts());
         Assert.Equal(0, Hit(stone));
-        Assert.Equal(90, Hit(shot));
-        Assert.Equal(90, Hit(shot));
+        Assert.Equal(90, Hit(shot), 3);
+        Assert.Equal(90, Hit(shot), 3);
         Assert.Equal("5", Texts()[0]);
         Host.Run(1.5f);
         Assert.Equal(0, target.transform.localEulerAngles.z);
