@@ -57,12 +57,11 @@ public class DialogueSystem : MonoBehaviour
             }
         }
 
-        // Cleared before the layer check, so any collider entering resets it.
-        dialogueInfo.DialogueDone = false;
-
         // Layer mask test, e.g. layer 9 checks bit 1 << 9 = 512.
         if ((triggerLayer.value & (1 << other.gameObject.layer)) > 0)
         {
+            dialogueInfo.DialogueDone = false;
+
             // A running walk-away reaction is stopped before the dialogue starts again.
             if(endDialogue != null)
             {
@@ -79,7 +78,7 @@ public class DialogueSystem : MonoBehaviour
         dialogueSpeed = 60;
         tmpName.text = dialogueInfo.CharacterName + ":";
 
-        // playingManually is cleared only when StartDialogue runs to its end.
+        // playingManually is cleared when StartDialogue runs to its end or is stopped.
         if (playingManually)
         {
             return;
@@ -177,6 +176,7 @@ public class DialogueSystem : MonoBehaviour
         dialogueInfo.WalkedAway = true;
         // Stops the main dialogue; WalkedAway makes the next start use ComesBackReaction.
         StopCoroutine(startDialogue);
+        playingManually = false;
 
         DialogueSentence bye = dialogueInfo.WalksAwayReaction;
         if (bye.Text != "")

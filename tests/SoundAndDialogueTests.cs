@@ -238,13 +238,20 @@ public class SoundAndDialogueTests : SceneTest
         Run(4);
         Assert.False(canvas.activeSelf);
         Assert.Equal(new[] { "start", "start", "complete" }, log);
+        // Another layer entering leaves it finished: leaving plays no reaction.
+        Enter(go, Body(0));
+        go.SendMessage("OnTriggerExit", player);
+        Assert.Equal("Go", text.text);
 
-        // Repeatable; started by hand, from the first contact.
-        go.GetComponent<DialogueSystem>().TriggerDialogueManually();
+        // Repeatable; started by hand, from the first contact, and again once cut off.
+        var dialogue = go.GetComponent<DialogueSystem>();
+        dialogue.TriggerDialogueManually();
         Run(1);
         Assert.Equal("Hello", text.text);
-        Run(2);
-        Assert.Equal(5, log.Count);
+        go.SendMessage("OnTriggerExit", player);
+        dialogue.TriggerDialogueManually();
+        Run(4);
+        Assert.Equal(6, log.Count);
     }
 
     MonologueData Entry(string key, AudioClip clip, bool once = false, float delay = 0) => new MonologueData
