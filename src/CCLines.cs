@@ -36,9 +36,8 @@ public class CCLines : MonoBehaviour
         {
             position1 = transform.GetChild(i).transform.position;
 
-            // position2 starts at zero, so nothing is drawn for the first child. A child exactly
-            // at the world origin also starts no segment.
-            if (position2 != Vector3.zero)
+            // Nothing is drawn for the first child.
+            if (i > 0)
             {
                 Gizmos.color = Color.blue;
                 Gizmos.DrawLine(position1, position2);

@@ -74,9 +74,8 @@ public class CCRoute : MonoBehaviour
         {
             position1 = transform.GetChild(i).transform.position;
 
-            // The first child draws nothing. A point exactly at the world origin is taken as no
-            // previous point, so it starts no segment.
-            if (position2 != Vector3.zero)
+            // The first child draws nothing.
+            if (i > 0)
             {
                 Gizmos.color = Color.yellow;
                 Gizmos.DrawLine(position1, position2);

@@ -286,7 +286,7 @@ public class PuzzleTests : SceneTest
     [Fact]
     public void RouteTakesChildrenInOrderAndGizmosJoinThem()
     {
-        Vector3[] at = { new Vector3(1, 0, 0), new Vector3(1, 0, 5), new Vector3(4, 2, 5) };
+        Vector3[] at = { Vector3.zero, new Vector3(1, 0, 5), new Vector3(4, 2, 5) };
         GameObject route = Inactive("Route"), lines = Inactive("Lines");
         Transform[] points = at.Select(p => Child("Point", route.transform, p).transform).ToArray();
         foreach (Vector3 p in at)
