@@ -38,8 +38,9 @@ namespace StandIn
 
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        // One frame.
-        public static void Step(float dt)
+        // One frame. Contacts (SendMessage calls such as OnTriggerEnter) are sent as the physics
+        // engine sends them: after rigidbodies move, before Update.
+        public static void Step(float dt, params Action[] contacts)
         {
             Frame++;
             Time.time += dt;
@@ -58,6 +59,8 @@ namespace StandIn
             ForEachStarted("FixedUpdate");
             foreach (Rigidbody body in Live<Rigidbody>())
                 body.Move(dt);
+            foreach (Action contact in contacts)
+                contact();
             ForEachStarted("Update");
             SceneManager.Advance();
 

@@ -9,7 +9,18 @@ namespace UnityEngine
         Transform parentTransform;
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        Quaternion turn = Quaternion.identity;
+
+        // Kept at unit length, as the engine keeps it.
+        public Quaternion localRotation
+        {
+            get => turn;
+            set
+            {
+                float length = (float)System.Math.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w);
+                turn = new Quaternion(value.x / length, value.y / length, value.z / length, value.w / length);
+            }
+        }
         public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
 
         // Setting the parent keeps the world pose.

@@ -62,17 +62,23 @@ public class PlayerTests : SceneTest
         return body.transform.position - from;
     }
 
+    // Ground on layer 8, 0.5 under the body at eye level.
+    static GameObject Ground()
+    {
+        GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        ground.layer = 8;
+        ground.transform.localScale = V(20, 1, 20);
+        ground.transform.position = V(0, -0.3f, 0);
+        return ground;
+    }
+
     void RigAt(float y) => Near(V(0, y, 0.1f), rig.transform.localPosition);
 
     [Fact]
     public void BodyFollowsTheRigAndWalksOnGround()
     {
         Body();
-        // Ground on layer 8, 0.5 under the body at eye level.
-        GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        ground.layer = 8;
-        ground.transform.localScale = V(20, 1, 20);
-        ground.transform.position = V(0, -0.3f, 0);
+        GameObject ground = Ground();
         rig.centerEyeAnchor.rotation = Q(20, 90, 0);
         Run(2 * F);
         RigAt(0);
@@ -236,6 +242,17 @@ public class PlayerTests : SceneTest
         Enter(portal, col);
         Near(V(8.134f, 0, 6.232f), player.position);
         Yaw(150, player);
+
+        // Walked in with the stick held (the rig lifts the body to eye level): the contact comes
+        // after the physics step, and the receiver's place stands.
+        Ground();
+        New<OVRManager>();
+        player.position = V(1, 0, -2);
+        SetAxis(Axis2D.PrimaryThumbstick, new Vector2(0, 1));
+        Run(3 * F);
+        Step(F, () => Enter(portal, col));
+        Step(F);
+        True(Vector3.Distance(V(8.134f, 0.7f, 6.232f), player.position) < 0.5f);
     }
 
     [Fact]

@@ -188,9 +188,9 @@ public class PuzzleTests : SceneTest
         earth.localRotation = Quaternion.Euler(20, 0, 0);
         Add<GlobeSpinning>(globe, "spinSpeed", 30f);
         globe.SetActive(true);
-        Host.Run(1);
-        Assert.Equal(30, globe.transform.eulerAngles.y, 1);
-        Assert.True(Vector3.Distance(new Vector3(20, 60, 0), earth.eulerAngles) < 0.1f);
+        Host.Run(5.5f);
+        Assert.Equal(165, globe.transform.eulerAngles.y, 1);
+        Assert.True(Vector3.Distance(new Vector3(20, 330, 0), earth.eulerAngles) < 0.1f);
 
         GameObject sign = Inactive("Sign");
         Renderer r = sign.AddComponent<MeshRenderer>();
