@@ -15,9 +15,14 @@ public class InsideCapsule : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Every entering collider must carry CharacterMovement; turning it off holds the player
-        // still.
-        other.GetComponent<CharacterMovement>().enabled = false;
+        // Only the player, who carries CharacterMovement, is held still and sent on; a prop or a
+        // hand entering does nothing.
+        CharacterMovement movement = other.GetComponent<CharacterMovement>();
+        if (movement == null)
+        {
+            return;
+        }
+        movement.enabled = false;
         capsule.CloseCapsule();
         capsule.InsideCapsule();
         panelAnimator.SetTrigger("Fade");

@@ -404,6 +404,8 @@ public class PlayerTests : SceneTest
         box.gameObject.SendMessage("OnTriggerExit", col);
         Equal("Open Close", Anim(a));
 
+        Enter(b.transform.GetChild(1), New<BoxCollider>());
+        Equal("", Anim(panel));
         Enter(b.transform.GetChild(1), col);
         False(body.enabled);
         Equal("Close Inside", Anim(b));
