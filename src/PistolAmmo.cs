@@ -82,7 +82,10 @@ public class PistolAmmo : IAmmo
                 rb.velocity = transform.forward * 0;
             }
 
-            // Without a trail, the bullet is returned at once.
+            // Without a trail, the bullet is returned at once. A return that the range check or an
+            // earlier hit scheduled is dropped first, so the bullet goes back to the pool once.
+            StopAllCoroutines();
+            CancelInvoke("Disable");
             Invoke("Disable", trail != null ? trail.time : 0f);
         }
     }

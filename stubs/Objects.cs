@@ -330,8 +330,12 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.method == methodName);
 
+        public void StopAllCoroutines() => Host.StopCoroutines(this, null);
+
         public void Invoke(string methodName, float time) =>
             Host.Invokes.Add(new Host.Invocation(this, methodName, Time.time + time, Host.Frame));
+
+        public void CancelInvoke(string methodName) => Host.Invokes.RemoveAll(i => i.owner == this && i.method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -175,7 +175,9 @@ public class WeaponTests : SceneTest
         Host.Run(0.5f);
         Assert.InRange(Vector3.Distance(from, bullet.position), 5, 5.4f);
         Assert.True(bullet.gameObject.activeSelf);
-        Host.Run(1);
+        // Hit while waiting for its trail, and hit twice below: each bullet goes back once.
+        bullet.gameObject.SendMessage("OnCollisionEnter", At(8));
+        Host.Run(1.25f);
         Assert.False(bullet.gameObject.activeSelf);
 
         gun.Shoot();
@@ -184,6 +186,7 @@ public class WeaponTests : SceneTest
         Collision At(int layer) => new Collision(new GameObject { layer = layer }, new ContactPoint(Vector3.up, Vector3.left), new ContactPoint(from, Vector3.up));
         hit.SendMessage("OnCollisionEnter", At(9));
         Near(new Vector3(10, 0, 0), hit.GetComponent<Rigidbody>().velocity);
+        hit.SendMessage("OnCollisionEnter", At(8));
         hit.SendMessage("OnCollisionEnter", At(8));
         Near(Vector3.zero, hit.GetComponent<Rigidbody>().velocity);
         var impact = PoolOf("Impact").GetChild(0);
@@ -194,6 +197,7 @@ public class WeaponTests : SceneTest
         Assert.True(impact.gameObject.activeSelf);
         Host.Run(0.25f);
         Assert.False(impact.gameObject.activeSelf);
+        Assert.Equal(2, ObjectPooler.Instance.PoolObjectDictionary["Bullet"].Count);
     }
 
     [Fact]
