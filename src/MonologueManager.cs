@@ -130,6 +130,12 @@ public class MonologueManager : MonoBehaviour
                 {
                     audioSource.Stop();
                     audioSource.time = 0;
+
+                    // A monologue cut off here has not finished, so it fires no OnFinishEvent.
+                    foreach (MonologueData monologueData in monologues.Values)
+                    {
+                        monologueData.IsPlaying = false;
+                    }
                 }
 
                 audioSource.clip = monologues[key].Clip;

@@ -295,6 +295,8 @@ public class SoundAndDialogueTests : SceneTest
         manager.PlayMonologue("once");
         manager.PlayMonologue("missing");
         Assert.False(source.isPlaying);
+        // "a", cut off by "once", does not end with it.
+        Assert.Equal(new[] { "a delay", "a end", "once delay", "a delay", "once end" }, log);
 
         log.Clear();
         manager.PlayMonologue("a");
