@@ -62,10 +62,15 @@ public class DialogueSystem : MonoBehaviour
         {
             dialogueInfo.DialogueDone = false;
 
-            // A running walk-away reaction is stopped before the dialogue starts again.
+            // A running walk-away reaction, or a dialogue that another player collider started, is
+            // stopped before the dialogue starts again.
             if(endDialogue != null)
             {
                 StopCoroutine(endDialogue);
+            }
+            if (startDialogue != null)
+            {
+                StopCoroutine(startDialogue);
             }
 
             startDialogue = StartDialogue();

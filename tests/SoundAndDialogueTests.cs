@@ -225,6 +225,8 @@ public class SoundAndDialogueTests : SceneTest
             "walksAwayReaction", Line("Hey wait"), "comesBackReaction", Line("You came back"));
         Collider player = Body(9);
 
+        // A second player collider (a hand) restarts it rather than running a second one.
+        Enter(go, Body(9));
         Enter(go, player);
         Run(1.5f);
         Assert.Equal("Hello", text.text);
@@ -237,7 +239,7 @@ public class SoundAndDialogueTests : SceneTest
         Assert.Equal((true, "You came back"), (canvas.activeSelf, text.text));
         Run(4);
         Assert.False(canvas.activeSelf);
-        Assert.Equal(new[] { "start", "start", "complete" }, log);
+        Assert.Equal(new[] { "start", "start", "start", "complete" }, log);
         // Another layer entering leaves it finished: leaving plays no reaction.
         Enter(go, Body(0));
         go.SendMessage("OnTriggerExit", player);
@@ -251,7 +253,7 @@ public class SoundAndDialogueTests : SceneTest
         go.SendMessage("OnTriggerExit", player);
         dialogue.TriggerDialogueManually();
         Run(4);
-        Assert.Equal(6, log.Count);
+        Assert.Equal(7, log.Count);
     }
 
     MonologueData Entry(string key, AudioClip clip, bool once = false, float delay = 0) => new MonologueData
