@@ -37,12 +37,12 @@ public class PortalTeleporter : MonoBehaviour
         // Use a dot product to see if player is behind the center of the portal
         if (Vector3.Dot(transform.up, portalToPlayer) < 0)
         {
-            // Quaternion.Angle is unsigned 0..180, so rotationDiff ends in 0..180: portals 30
-            // degrees apart give 150.
-            float rotationDiff = -Quaternion.Angle(transform.rotation, receiver.rotation);
+            // The receiver's signed yaw from this portal, turned half way round: a receiver turned
+            // 30 degrees gives 210, one turned -30 gives 150.
+            float rotationDiff = Vector3.SignedAngle(transform.up, receiver.up, Vector3.up);
             rotationDiff += 180;
-            // Sets an absolute yaw rather than adding to the player's current one.
-            player.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(0, rotationDiff, 0));
+            // Added to the player's current yaw.
+            player.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(0, rotationDiff, 0) * player.rotation);
 
             Vector3 positionOffset = Quaternion.Euler(0, rotationDiff, 0) * portalToPlayer;
             // The offset is rotated by the same yaw and reapplied at the receiver.

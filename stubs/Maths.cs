@@ -99,6 +99,9 @@ namespace UnityEngine
             return (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1, 1)) * 180 / Math.PI);
         }
 
+        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) =>
+            Dot(axis, Cross(from, to)) < 0 ? -Angle(from, to) : Angle(from, to);
+
         public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
         {
             float sqr = planeNormal.sqrMagnitude;

@@ -239,9 +239,11 @@ public class PlayerTests : SceneTest
         Enter(portal, New<BoxCollider>());
         Near(V(1, 0, -2), player.position);
 
+        // Turned by the receiver's signed yaw plus 180, added to the player's own.
+        player.rotation = Q(0, 20, 0);
         Enter(portal, col);
-        Near(V(8.134f, 0, 6.232f), player.position);
-        Yaw(150, player);
+        Near(V(10.134f, 0, 7.232f), player.position);
+        Yaw(230, player);
 
         // Walked in with the stick held (the rig lifts the body to eye level): the contact comes
         // after the physics step, and the receiver's place stands.
@@ -252,7 +254,7 @@ public class PlayerTests : SceneTest
         Run(3 * F);
         Step(F, () => Enter(portal, col));
         Step(F);
-        True(Vector3.Distance(V(8.134f, 0.7f, 6.232f), player.position) < 0.5f);
+        True(Vector3.Distance(V(10.134f, 0.7f, 7.232f), player.position) < 0.5f);
     }
 
     [Fact]
