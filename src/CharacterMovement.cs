@@ -60,9 +60,14 @@ public class CharacterMovement : MonoBehaviour
 
     void Start()
     {
+        // Awake leaves CameraRig null when it finds no rig or several, and warns.
+        if (CameraRig == null)
+        {
+            return;
+        }
+
         //Add eye-depth as a camera offset from the player controller
         var p = CameraRig.transform.localPosition;
-        // Relies on Awake having found exactly one OVRCameraRig; Start runs after Awake.
         p.z = OVRManager.profile.eyeDepth;
         CameraRig.transform.localPosition = p;
     }

@@ -32,7 +32,7 @@ public class MonologueData
     {
         // Example: played at 10 s with DelayForEvent 3, this is true from 13 s on, until Update
         // sets LastPlayedTime back to -1.
-        return LastPlayedTime > 0f && Time.time - LastPlayedTime >= DelayForEvent;
+        return LastPlayedTime >= 0f && Time.time - LastPlayedTime >= DelayForEvent;
     }
 }
 

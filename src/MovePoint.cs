@@ -50,6 +50,8 @@ public class MovePoint : MonoBehaviour
             yield return null;
         }
 
+        // The last step stops short of 1, so the move ends exactly at endPoint.
+        transform.position = endPoint;
         onComplete.Invoke();
         StopCoroutine(FadeRoutine());
     }
